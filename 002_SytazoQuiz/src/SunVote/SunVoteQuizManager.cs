@@ -64,6 +64,22 @@ namespace Sytazo.Quiz.SunVote
             }
         }
 
+        /// <summary>
+        /// Creates the base manager on this manager's connection and attaches its three handlers.
+        /// </summary>
+        private void InitBaseManageClass()
+        {
+            _baseManageClass = new BaseManageClass { BaseConnection = _baseConnection };
+            _baseManageClass.OnGetModelInfo += BaseManageClass_OnGetModelInfo;
+            _baseManageClass.OnGetBaseInfo += BaseManageClass_OnGetBaseInfo;
+            _baseManageClass.OnGetConfig += BaseManageClass_OnGetConfig;
+        }
+
+        private void InitKeypadManageClass()
+        {
+            _keypadManageClass = new KeypadManageClass { BaseConnection = _baseConnection };
+        }
+
         public int PlateFormRunMode => IntPtr.Size == 8 ? 64 : 32;
 
         public void StartBaseDetect()

@@ -34,6 +34,19 @@ namespace Sytazo.Quiz.SunVote
         public event EventHandler<ReceivedQuizAnswerEventArgs> OnReceivedQuizAnswer;
         public event EventHandler<ReveivedQuickEventArgs> OnReveivedQuick;
 
+        /// <summary>
+        /// Creates the connection and a base manager on it, and attaches the four handlers.
+        /// </summary>
+        public SunVoteQuizProvider()
+        {
+            _connection = new BaseConnectionClass();
+            _baseManageClass = new BaseManageClass { BaseConnection = _connection };
+            _connection.OnBaseOnLine += _connection_OnBaseOnLine;
+            _connection.OnReceiveKeyValue += _connection_OnReceiveKeyValue;
+            _connection.OnReceiveString += _connection_OnReceiveString;
+            _baseManageClass.OnGetModelInfo += _baseManageClass_OnGetModelInfo;
+        }
+
         public void Start()
         {
             _connection.Open(1, "0");
