@@ -59,35 +59,35 @@ namespace Sytazo.Quiz.Example
 
             Console.WriteLine("Sign-in");
             provider.StartSignIn();
-            Press(1, "A", 2, "A", 3, "A", 4, "A");
+            SimulatedHardware.Press(1, "A");
+            SimulatedHardware.Press(2, "A");
+            SimulatedHardware.Press(3, "A");
+            SimulatedHardware.Press(4, "A");
             provider.StopSignIn();
 
             Console.WriteLine("Single-choice quiz");
             provider.SendQuizToAll(QuizType.Single, OptionsMode.Letter, 4);
-            Press(1, "A", 2, "C", 3, "A");
+            SimulatedHardware.Press(1, "A");
+            SimulatedHardware.Press(2, "C");
+            SimulatedHardware.Press(3, "A");
             provider.StopQuiz();
 
             Console.WriteLine("Judge quiz");
             provider.SendQuizToAll(QuizType.Judge);
-            Press(1, "1", 2, "2", 3, "1");
+            SimulatedHardware.Press(1, "1");
+            SimulatedHardware.Press(2, "2");
+            SimulatedHardware.Press(3, "1");
             provider.StopQuiz();
 
             Console.WriteLine("Quick-answer race for two");
             provider.StartQuick(2);
-            Press(3, "A", 1, "A", 2, "A");
+            SimulatedHardware.Press(3, "A");
+            SimulatedHardware.Press(1, "A");
+            SimulatedHardware.Press(2, "A");
             provider.StopQuick();
 
             provider.Close();
             manager.Close();
-        }
-
-        /// <summary>
-        /// Presses each keypad in turn, given as pairs of keypad number and keys.
-        /// </summary>
-        private static void Press(params object[] keypadsAndKeys)
-        {
-            for (var i = 0; i < keypadsAndKeys.Length; i += 2)
-                SimulatedHardware.Press((int)keypadsAndKeys[i], (string)keypadsAndKeys[i + 1]);
         }
     }
 }
