@@ -75,6 +75,9 @@ namespace Sytazo.Quiz.SunVote
             _baseManageClass.OnGetConfig += BaseManageClass_OnGetConfig;
         }
 
+        /// <summary>
+        /// Creates the keypad manager on this manager's connection.
+        /// </summary>
         private void InitKeypadManageClass()
         {
             _keypadManageClass = new KeypadManageClass { BaseConnection = _baseConnection };
