@@ -61,8 +61,8 @@ namespace Sytazo.Quiz
         }
 
         /// <summary>
-        /// A missing or unreadable file gives an empty list, so one corrupt file drops every class
-        /// on the next save.
+        /// A missing file or one that is not valid JSON gives an empty list, so one corrupt file drops
+        /// every class on the next save; a file that cannot be read throws.
         /// </summary>
         public IList<ClassClientInfo> GetClassInfos()
         {
@@ -74,7 +74,7 @@ namespace Sytazo.Quiz
                 }
                 return JsonConvert.DeserializeObject<IList<ClassClientInfo>>(File.ReadAllText(Path.Combine(_userSetupFilePath, fileName)));
             }
-            catch (Exception)
+            catch (JsonException)
             {
                 return new List<ClassClientInfo>();
             }

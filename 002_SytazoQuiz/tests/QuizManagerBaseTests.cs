@@ -46,6 +46,12 @@ namespace Sytazo.Quiz.Tests
             var classInfos = new QuizManagerBase().GetClassInfos();
             Assert.Equal(new[] { "Class 1", "Class 2" }, classInfos.Select(c => c.ClassName));
             Assert.Equal(new[] { "3", "4" }, classInfos[0].Clients.Select(c => c.Id));
+
+            // A file that cannot be read for the moment is not taken as empty, which a save would overwrite.
+            using (File.Open(Path.Combine(_configHome, "Velsatec/EasiQuizManager/UserSetup.txt"), FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+                Assert.Throws<IOException>(() => _manager.GetClassInfos());
+            }
         }
 
         [Fact]
@@ -81,7 +87,7 @@ namespace Sytazo.Quiz.Tests
         }
 
         [Fact]
-        public void AnUnreadableFileGivesNoClasses()
+        public void AFileThatIsNotJsonGivesNoClasses()
         {
             _manager.Setup("Class 1", Clients("1"));
             File.WriteAllText(Path.Combine(_configHome, "Velsatec/EasiQuizManager/UserSetup.txt"), "{ not json");
