@@ -132,7 +132,7 @@ namespace Sytazo.Quiz.SunVote
             var thread = new System.Threading.Thread(() =>
             {
                 _baseManageClass.BaseConnection.Open(1, baseId.ToString());
-                _baseManageClass.StartMatch(int.Parse(baseId.ToString()));
+                _baseManageClass.StartMatch(baseId);
             });
             thread.Start();
         }
