@@ -95,7 +95,7 @@ namespace Sytazo.Quiz.SunVote
         /// new activity is recorded as current even if starting failed, so a later stop still calls
         /// its stop function.
         /// </summary>
-        private void ActivateQuiz(Func<string> startFunc, Func<string> stopAction)
+        private void ActivateQuiz(Func<string> startFunc, Func<string> stopFunc)
         {
             BaseOnLine.WaitOne();
             _activeQuiz?.Stop();
@@ -108,7 +108,7 @@ namespace Sytazo.Quiz.SunVote
             {
                 OnBusinessFailed?.Invoke();
             }
-            _activeQuiz = new ActiveQuiz(stopAction);
+            _activeQuiz = new ActiveQuiz(stopFunc);
         }
 
         class ActiveQuiz
