@@ -166,7 +166,7 @@ namespace Sytazo.Quiz.SunVote
 
             _baseIds = baseid.ToString();
             OnBaseDetected?.Invoke();
-            var thread = new System.Threading.Thread(() =>
+            var thread = new Thread(() =>
             {
                 _connection.Open(1, _baseIds);
             });

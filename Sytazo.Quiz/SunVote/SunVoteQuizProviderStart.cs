@@ -5,7 +5,7 @@ namespace Sytazo.Quiz.SunVote
 {
     public partial class SunVoteQuizProvider
     {
-        private SunVoteQuizProvider.ActiveQuiz _activeQuiz;
+        private ActiveQuiz _activeQuiz;
 
         public  void StartSignIn()
         {
