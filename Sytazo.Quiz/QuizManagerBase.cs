@@ -47,17 +47,17 @@ namespace Sytazo.Quiz
             });
             // A failed directory creation is ignored here; the write below then throws if the
             // folder is still missing.
-            if (!Directory.Exists(_userSetupFilePath))
+            if (!Directory.Exists(_userSetupFolder))
             {
                 try
                 {
-                    Directory.CreateDirectory(_userSetupFilePath);
+                    Directory.CreateDirectory(_userSetupFolder);
                 }
                 catch (IOException)
                 {
                 }
             }
-            File.WriteAllText(Path.Combine(_userSetupFilePath, fileName), JsonConvert.SerializeObject(classClients));
+            File.WriteAllText(Path.Combine(_userSetupFolder, fileName), JsonConvert.SerializeObject(classClients));
         }
 
         /// <summary>
@@ -68,11 +68,11 @@ namespace Sytazo.Quiz
         {
             try
             {
-                if (!File.Exists(Path.Combine(_userSetupFilePath, fileName)))
+                if (!File.Exists(Path.Combine(_userSetupFolder, fileName)))
                 {
                     return new List<ClassClientInfo>();
                 }
-                return JsonConvert.DeserializeObject<IList<ClassClientInfo>>(File.ReadAllText(Path.Combine(_userSetupFilePath, fileName)));
+                return JsonConvert.DeserializeObject<IList<ClassClientInfo>>(File.ReadAllText(Path.Combine(_userSetupFolder, fileName)));
             }
             catch (JsonException)
             {
@@ -89,10 +89,10 @@ namespace Sytazo.Quiz
             var classClient = classClients.FirstOrDefault(c => c.ClassName == className);
             if (classClient != null)
                 classClients.Remove(classClient);
-            File.WriteAllText(Path.Combine(_userSetupFilePath, fileName), JsonConvert.SerializeObject(classClients));
+            File.WriteAllText(Path.Combine(_userSetupFolder, fileName), JsonConvert.SerializeObject(classClients));
         }
 
         readonly string fileName = "UserSetup.txt";
-        readonly string _userSetupFilePath = $@"{Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData)}/Velsatec/EasiQuizManager";
+        readonly string _userSetupFolder = $@"{Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData)}/Velsatec/EasiQuizManager";
     }
 }
