@@ -17,8 +17,8 @@ namespace Sytazo.Quiz.SunVote
         private readonly BaseConnectionClass _connection;
         private readonly BaseManageClass _baseManageClass;
         /// <summary>
-        /// Never set in the code shown, so it starts at 0 and failed starts are not retried unless
-        /// it is set elsewhere; once used up it stays spent for later activities.
+        /// Never set, so it starts at 0 and failed starts are not retried; once used up it stays
+        /// spent for later activities.
         /// </summary>
         private int _retryTimes;
 
